@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Reactive.Subjects;
 namespace GarnoNia.Nirvana;
-
 public class Session(string realmName) : IDisposable
 {
     public DataGroups DataGroups { get; } = DataGroups.Realms.GetOrAdd(realmName, _ => new());
