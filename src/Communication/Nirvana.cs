@@ -45,7 +45,7 @@ public static class NirvanaRx
 {
     public static DataGroup CreateDataGroup(DataGroups dataGroups, IObservable<IMessage> feed, string name)
     {
-        var group = dataGroups[name] = new(name, dataGroups);
+        var group = dataGroups.GetOrAdd(name, n => new(n, dataGroups));
         feed.Subscribe(group.Messages);
         return group;
     }
