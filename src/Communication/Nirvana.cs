@@ -31,12 +31,12 @@ public class DataGroup(string name, DataGroups dataGroups)
 {
     internal Subject<IMessage> Messages = new();
     public string Name => name;
-    public void AddStream(Session stream)
+    public void AddStream(Session session)
     {
-        Messages.Subscribe(stream.Stream.OnNext, stream.Raise);
+        Messages.Subscribe(session.Stream.OnNext, session.Raise);
         if (dataGroups.EnableAdmin)
         {
-            dataGroups.Added.OnNext((this, stream));
+            dataGroups.Added.OnNext((this, session));
         }
     }
 }
